@@ -21,14 +21,14 @@ namespace sendEmail
     public class sendEmail : System.Web.UI.Page
     {
         private static string m_ErrorText = "";
-        public static string SmtpServer; 
+        public static string SmtpServer = System.Configuration.ConfigurationManager.AppSettings["SmtpServer"];
         public DataSet ds = null;
         public sendEmail()
         {
         }
         static void Main()
         {
-            string connectionstring = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\Inetpub\\wwwroot\\priberen\\dbPribeRen.mdb;";
+            string connectionstring = System.Configuration.ConfigurationManager.ConnectionStrings["dbPribeRen"].ConnectionString;
             OleDbConnection objconnection = new OleDbConnection(connectionstring);
             DataSet objdataset1 = new DataSet();
 
@@ -68,7 +68,7 @@ namespace sendEmail
         {
             string strclass1 = "";
             strclass1 = "UPDATE tbl_sendemail set sent='1' where id= ?";
-            string connectionstring = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\\Inetpub\\wwwroot\\priberen\\dbPribeRen.mdb;";
+            string connectionstring = System.Configuration.ConfigurationManager.ConnectionStrings["dbPribeRen"].ConnectionString;
             OleDbConnection objconnection = new OleDbConnection(connectionstring);
             using (objconnection)
             {
@@ -89,7 +89,7 @@ namespace sendEmail
         {
             string strOutline;
             string[] ToArr;
-            strOutline = to + ";";
+            strOutline = to + ";" + cc;
             ToArr = strOutline.Split(';');
 
                  /// Init MIME message
@@ -124,7 +124,7 @@ namespace sendEmail
                 LumiSoft.Net.SMTP.Client.SMTP_Client client = new LumiSoft.Net.SMTP.Client.SMTP_Client();
                 /// If you need to use smart/relay host, use UseSmartHost.
                 client.UseSmartHost = true;
-                client.SmartHost = "203.0.113.10";
+                client.SmartHost = SmtpServer;
                 client.Port = 25;
                 client.Username = "admin@mailer.example";
                 client.Password = "<SMTP_PASSWORD>";
