@@ -1,5 +1,4 @@
-// Stand-in for LumiSoft.Net, which no package registry serves: the members that
-// sendEmail.cs calls, handing the work on to MimeKit and MailKit.
+// Stand-in for LumiSoft.Net, which no registry serves: hands its work to MimeKit and MailKit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +13,6 @@ namespace LumiSoft.Net.Mime
 
     public enum ContentTransferEncoding_enum { QuotedPrintable = ContentEncoding.QuotedPrintable }
 
-    // The program's lists separate their addresses with ';'.
     public class AddressList : InternetAddressList
     {
         public new void Parse(string addresses)

@@ -1,5 +1,4 @@
-// Stand-in for the Jet OLE DB provider behind System.Data.OleDb, which Mono does not
-// implement: runs the program's own SQL on the SQLite file that Data Source names.
+// Stand-in for Jet OLE DB, which Mono lacks: runs the program's SQL on the SQLite file Data Source names.
 using Mono.Data.Sqlite;
 
 namespace System.Data.OleDb
@@ -21,7 +20,7 @@ namespace System.Data.OleDb
 
         public OleDbDataAdapter(string selectCommandText, OleDbConnection connection) { adapter = new SqliteDataAdapter(selectCommandText, connection.Connection); }
 
-        public int Fill(DataSet dataSet, string srcTable) { return adapter.Fill(dataSet, srcTable); }
+        public void Fill(DataSet dataSet, string srcTable) { adapter.Fill(dataSet, srcTable); }
         public void Dispose() { adapter.Dispose(); }
     }
 
@@ -31,9 +30,9 @@ namespace System.Data.OleDb
 
         public OleDbCommand(string cmdText, OleDbConnection connection) { command = new SqliteCommand(cmdText, connection.Connection); }
 
-        public CommandType CommandType { get { return command.CommandType; } set { command.CommandType = value; } }
+        public CommandType CommandType { set { command.CommandType = value; } }
         public SqliteParameterCollection Parameters { get { return command.Parameters; } }
-        public int ExecuteNonQuery() { return command.ExecuteNonQuery(); }
+        public void ExecuteNonQuery() { command.ExecuteNonQuery(); }
         public void Dispose() { command.Dispose(); }
     }
 }

@@ -10,7 +10,6 @@ using Xunit;
 
 namespace sendEmail.Tests
 {
-    // Runs the built sendEmail.exe with mono in a new folder holding dbPribeRen.mdb.
     public class SendEmailTests
     {
         private static readonly string Project = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/ZalmeRa/sendEmail/");
@@ -36,7 +35,7 @@ namespace sendEmail.Tests
                 Assert.Equal("Send email msg : The msg has been sent to b@x.test;c@x.test; , d@x.test !!!\n\nSend email msg : The msg has been sent to f@x.test ,  !!!\n\n",
                     SendEmail("(1, 'a@x.test', 'b@x.test;c@x.test;', 'd@x.test', 'Grüße', 'Čaj €5', '0'), (2, 'e@x.test', 'f@x.test', '', 'Two', 'Two', '0'), (3, 'g@x.test', 'h@x.test', '', 'Old', 'Old', '1')"));
                 SmtpMessage[] received = server.ReceivedEmail.OrderBy(message => message.FromAddress.ToString()).ToArray();
-                // netDumbster keeps the envelope's recipients in its raw message only.
+                // netDumbster keeps envelope recipients private.
                 FieldInfo raw = typeof(SmtpMessage).GetField("rawSmtpMessage", BindingFlags.NonPublic | BindingFlags.Instance);
                 Assert.Equal(new[] { "b@x.test", "c@x.test", "d@x.test", "f@x.test" }, received.SelectMany(message => ((RawSmtpMessage)raw.GetValue(message)).Recipients.Select(address => address.ToString())));
                 MimeMessage first = MimeMessage.Load(new MemoryStream(Encoding.UTF8.GetBytes(received[0].Data)));
@@ -49,6 +48,7 @@ namespace sendEmail.Tests
         public void PrintsTheErrorTextWhenNoServerListens()
         {
             Assert.Equal("Send email msg : Connection refused\n\n", SendEmail("(1, 'a@x.test', 'b@x.test', '', 'S', 'B', '0')"));
+            Assert.Equal("0\n", Run("sqlite3", "dbPribeRen.mdb \"SELECT sent FROM tbl_sendemail\""));
         }
     }
 }

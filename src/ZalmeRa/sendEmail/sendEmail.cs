@@ -56,7 +56,8 @@ namespace sendEmail
                            , myDataRow["subject"].ToString(), myDataRow["body"].ToString()));
                     Console.WriteLine("");
 
-                    UpdateSendMail(myDataRow["id"].ToString());
+                    if (m_ErrorText.StartsWith("The msg has been sent"))
+                        UpdateSendMail(myDataRow["id"].ToString());
                     
                 }
 
@@ -126,8 +127,8 @@ namespace sendEmail
                 client.UseSmartHost = true;
                 client.SmartHost = SmtpServer;
                 client.Port = 25;
-                client.Username = "admin@mailer.example";
-                client.Password = "<SMTP_PASSWORD>";
+                client.Username = System.Configuration.ConfigurationManager.AppSettings["Username"];
+                client.Password = System.Configuration.ConfigurationManager.AppSettings["Password"];
 
                 System.IO.MemoryStream ms = new System.IO.MemoryStream();
                 oMime.ToStream(ms);
